@@ -1,4 +1,5 @@
 using System;
+using torneTec.HostCoreServer.DataModelActions;
 using Modifier = torneTec.HostCoreServer.HWSystem.Plugin.UniversalModifyAide;
 
 namespace torneTec.HostCoreServer.HWSystem.Plugin
@@ -29,7 +30,7 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     public DS1664Plugin()
       : base()
     {
-      dataManager = new PluginDataManager(identifier, torneTec.HostCoreServer.DS1664ResX.ResourceManager);
+      dataManager = new PluginDataManager(identifier, torneTec.HostCoreServer.Properties.DS1664ResX.ResourceManager);
     }
 
     /** IHWModulePlugin.RequiredVersion

@@ -28,6 +28,16 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     ICoreMemoryAllocation Duplicate(int relativePlacement);
 
     ICoreMemoryAllocation ShallowCopy();
+
+    /// <summary>
+    /// The value packed into its memory cells.
+    /// </summary>
+    byte[] PackValue();
+
+    /// <summary>
+    /// Sets the value tidied from its memory cells.
+    /// </summary>
+    void TidyValue(byte[] cells);
   }
 
   public interface ICoreParameterInformation
