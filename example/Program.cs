@@ -93,7 +93,7 @@ namespace Example
         }
         else
         {
-          Console.WriteLine("  {0}{1} = {2} {3}{4}", path, value.Name, Convert.ToString(value.Value, CultureInfo.InvariantCulture), value.Unit,
+          Console.WriteLine("  {0}{1} = {2}{3}", path, value.Name, (Convert.ToString(value.Value, CultureInfo.InvariantCulture) + " " + value.Unit).TrimEnd(),
             value.ReadOnly ? " [read-only]" : "");
         }
       }
