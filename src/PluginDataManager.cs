@@ -205,13 +205,14 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
 
     private static void AttachOwnedParameters(IConsistentNode node, string path, XElement setupData, ParameterOwner owner, int relativePlacement)
     {
-      if (!Owned(setupData, owner).Any())
+      List<XElement> owned = Owned(setupData, owner).ToList();
+      if (owned.Count == 0)
       {
         return;
       }
 
       IConsistentNode target = path == null ? node : PluginAssistance.EnsureNode(node, path);
-      foreach (XElement parameter in Owned(setupData, owner).Where(element => element.Name == "Parameter"))
+      foreach (XElement parameter in owned.Where(element => element.Name == "Parameter"))
       {
         ICoreMemoryAllocation value = CreateCoreValue(parameter).Duplicate(relativePlacement);
         if (!target.Contains(value))
@@ -224,7 +225,7 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
         }
       }
 
-      foreach (XElement check in Owned(setupData, owner).Where(element => element.Name == "Check"))
+      foreach (XElement check in owned.Where(element => element.Name == "Check"))
       {
         Type checkerType = PluginType((string)check.Attribute("Type"));
         string[] references = Names(check, "References");
