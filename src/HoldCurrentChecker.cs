@@ -31,12 +31,15 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
         LastCheckMessage = null;
         return CheckResultCode.Okay;
       }
+      // A reference that names no working value is shown by its path, with no value.
+      string trippingCurrentLimitName = trippingCurrentLimit == null ? References[0] : DmDisplay.getName(trippingCurrentLimit);
+      string peakCurrentLimitName = peakCurrentLimit == null ? References[1] : DmDisplay.getName(peakCurrentLimit);
       // Invariant culture keeps the decimal point stable in the message text whatever the host
       // locale.
       string parameter = String.Format(CultureInfo.InvariantCulture, "{0}(={1}{2}) + 1{2} <= {3}(={4}{5})",
-        new Object[] { DmDisplay.getName(trippingCurrentLimit), trippingCurrentLimit.Value, trippingCurrentLimit.Unit,
-      DmDisplay.getName(peakCurrentLimit), peakCurrentLimit.Value, peakCurrentLimit.Unit });
-      BaseMessage errorMessage = new ErrorChannelRelatedParameters(DmDisplay.getName(trippingCurrentLimit), DmDisplay.getName(peakCurrentLimit),
+        new Object[] { trippingCurrentLimitName, trippingCurrentLimit?.Value, trippingCurrentLimit?.Unit,
+      peakCurrentLimitName, peakCurrentLimit?.Value, peakCurrentLimit?.Unit });
+      BaseMessage errorMessage = new ErrorChannelRelatedParameters(trippingCurrentLimitName, peakCurrentLimitName,
         element.Parent.Name, "PS-DINJ 2/1", parameter);
       IMessage massageTest = ModulePluginMessageHandler.GetInstance().SubmitMessage(errorMessage, null, null);
       LastCheckMessage = massageTest;

@@ -31,12 +31,15 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
         LastCheckMessage = null;
         return CheckResultCode.Okay;
       }
+      // A reference that names no working value is shown by its path, with no value.
+      string minOutputPeakCurrentName = minOutputPeakCurrent == null ? References[0] : DmDisplay.getName(minOutputPeakCurrent);
+      string maxOutputPeakCurrentName = maxOutputPeakCurrent == null ? References[1] : DmDisplay.getName(maxOutputPeakCurrent);
       // The message text restates the rule as "min + 1 <= max", with the actual values and units
       // filled in.
       string parameter = String.Format(CultureInfo.InvariantCulture, "{0}(={1}{2}) + 1{2} <= {3}(={4}{5})",
-        new Object[] { DmDisplay.getName(minOutputPeakCurrent), minOutputPeakCurrent.Value, minOutputPeakCurrent.Unit,
-      DmDisplay.getName(maxOutputPeakCurrent), maxOutputPeakCurrent.Value, maxOutputPeakCurrent.Unit });
-      BaseMessage errorMessage = new ErrorChannelRelatedParameters(DmDisplay.getName(minOutputPeakCurrent), DmDisplay.getName(maxOutputPeakCurrent),
+        new Object[] { minOutputPeakCurrentName, minOutputPeakCurrent?.Value, minOutputPeakCurrent?.Unit,
+      maxOutputPeakCurrentName, maxOutputPeakCurrent?.Value, maxOutputPeakCurrent?.Unit });
+      BaseMessage errorMessage = new ErrorChannelRelatedParameters(minOutputPeakCurrentName, maxOutputPeakCurrentName,
         element.Parent.Name, "PS-DINJ 2/1", parameter);
       // The submitted message is kept as LastCheckMessage so the caller can show it; the Okay path
       // clears it to null.

@@ -68,6 +68,15 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin.Tests
 
       Working("Channel 2\\Configuration\\MaxOutputHoldCurrent").Value = 9.5;
       Assert.Equal(new[] { CheckResultCode.Okay, CheckResultCode.Okay, CheckResultCode.Fault }, RunChecks("Channel 2"));
+
+      // A reference that names no value is a fault with a message, on either side.
+      IWorkingElement channel1 = root.GetValue("Channel 1\\Configuration");
+      foreach (CheckBase check in new CheckBase[] { new PeakCurrentChecker(channel1.ConsistentElement, new[] { "Missing", "MaxOutputPeakCurrent_A" }),
+        new HoldCurrentChecker(channel1.ConsistentElement, new[] { "MaxOutputHoldCurrent", "Missing" }) })
+      {
+        Assert.Equal(CheckResultCode.Fault, check.Check(channel1));
+        Assert.Contains("Missing", check.LastCheckMessage.Text);
+      }
     }
 
     [Fact]
