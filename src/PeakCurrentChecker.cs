@@ -43,8 +43,8 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
         element.Parent.Name, "PS-DINJ 2/1", parameter);
       // The submitted message is kept as LastCheckMessage so the caller can show it; the Okay path
       // clears it to null.
-      IMessage massageTest = ModulePluginMessageHandler.GetInstance().SubmitMessage(errorMessage, null, null);
-      LastCheckMessage = massageTest;
+      IMessage message = ModulePluginMessageHandler.GetInstance().SubmitMessage(errorMessage, null, null);
+      LastCheckMessage = message;
       ModulePluginMessageHandler.ReleaseInstance();
       return CheckResultCode.Fault;
     }
