@@ -385,7 +385,7 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     public static void TidyActualTemperature(byte[] input, ref double output, torneTec.HostCoreServer.IConsistentValue actualValue)
     {
       short value = BitConverter.ToInt16(input, 0);
-      output = Math.Round((double)value * 0.0625, 4);
+      output = Math.Round(value * 0.0625, 4);
     }
 
     private static Byte[] MaskWith0x0FFF(Byte[] output)
@@ -410,19 +410,19 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     {
       // Runs when the parent changes. Byte 0 of the selected item makes the B current limits and
       // the peak timeout writable and locks PeakADuration; byte 1 does the reverse.
-      IWorkingValue greyOutTheCurrentLimits = sender as IWorkingValue;
-      string greyOutTheCurrentLimitsName = greyOutTheCurrentLimits.Name;
-      if (greyOutTheCurrentLimits != null)
+      IWorkingValue operationMode = sender as IWorkingValue;
+      string operationModeName = operationMode.Name;
+      if (operationMode != null)
       {
-        byte protectionTemperatureselection = 0;
-        CommonModifier.PackStringItem(Convert.ToString(((IWorkingValue)greyOutTheCurrentLimits).Value), ref protectionTemperatureselection, ((IWorkingValue)greyOutTheCurrentLimits).ConsistentElement);
-        if (protectionTemperatureselection.Equals((byte)(0)))
+        byte operationModeSelection = 0;
+        CommonModifier.PackStringItem(Convert.ToString(operationMode.Value), ref operationModeSelection, operationMode.ConsistentElement);
+        if (operationModeSelection.Equals((byte)(0)))
         {
-          ToggleWorkingValues(greyOutTheCurrentLimits, false);
+          ToggleWorkingValues(operationMode, false);
         }
-        if (protectionTemperatureselection.Equals((byte)(1)))
+        if (operationModeSelection.Equals((byte)(1)))
         {
-          ToggleWorkingValues(greyOutTheCurrentLimits, true);
+          ToggleWorkingValues(operationMode, true);
         }
       }
     }
@@ -455,15 +455,15 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
       IWorkingValue workingValue = sender as IWorkingValue;
       if (workingValue != null)
       {
-        byte protectionTemperatureselection = 0;
+        byte operationModeSelection = 0;
         IConsistentValue actualValue;
         ((IConsistentNode)workingValue.ConsistentElement.Root).TryGetValue("Configuration\\OperationMode", out actualValue);
-        CommonModifier.PackStringItem(Convert.ToString(((IConsistentValue)actualValue).Value), ref protectionTemperatureselection, (IConsistentValue)actualValue);
-        if (protectionTemperatureselection.Equals((byte)(0)))
+        CommonModifier.PackStringItem(Convert.ToString(actualValue.Value), ref operationModeSelection, actualValue);
+        if (operationModeSelection.Equals((byte)(0)))
         {
           workingValue.ReadOnly = !readOnlyFlag;
         }
-        if (protectionTemperatureselection.Equals((byte)(1)))
+        if (operationModeSelection.Equals((byte)(1)))
         {
           workingValue.ReadOnly = readOnlyFlag;
         }
@@ -482,9 +482,9 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     [torneTec.HostCoreServer.DataModelActions.Action(torneTec.HostCoreServer.DataModelActions.ActionTarget.OnCheck)]
     public static void SetReadOnlyTrueForSingleCtrlMode(object sender, ActionEventArgs e)
     {
-      IWorkingValue greyOutTheCurrentLimits = sender as IWorkingValue;
-      string greyOutTheCurrentLimitsName = greyOutTheCurrentLimits.Name;
-      if (greyOutTheCurrentLimits != null)
+      IWorkingValue workingValue = sender as IWorkingValue;
+      string workingValueName = workingValue.Name;
+      if (workingValue != null)
       {
         SetReadOnlyStatus(sender, true);
       }
@@ -493,9 +493,9 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     [torneTec.HostCoreServer.DataModelActions.Action(torneTec.HostCoreServer.DataModelActions.ActionTarget.OnCheck)]
     public static void SetReadOnlyFalseForSingleCtrlMode(object sender, ActionEventArgs e)
     {
-      IWorkingValue greyOutTheCurrentLimits = sender as IWorkingValue;
-      string greyOutTheCurrentLimitsName = greyOutTheCurrentLimits.Name;
-      if (greyOutTheCurrentLimits != null)
+      IWorkingValue workingValue = sender as IWorkingValue;
+      string workingValueName = workingValue.Name;
+      if (workingValue != null)
       {
         SetReadOnlyStatus(sender, false);
       }
@@ -530,7 +530,7 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     /// </summary>
     private static void CorrectTimerADuration(IWorkingElement peakATimer)
     {
-      IConsistentValue actualValue = (IConsistentValue)((IWorkingElement)peakATimer).ConsistentElement;
+      IConsistentValue actualValue = (IConsistentValue)peakATimer.ConsistentElement;
       IConsistentValueInternal value = (IConsistentValueInternal)actualValue;
 
       uint usValue = (ushort)((Convert.ToDouble(actualValue.Value) * 1000000) / 250 + 0.5);
