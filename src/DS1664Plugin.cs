@@ -328,17 +328,13 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     {
       // The value is scaled by 10000 and rounded to a 16-bit count, so 0.0125 becomes 125; inputs
       // above 6.5535 do not fit in 16 bits.
-      double dValue = 10000;
-      input = Math.Round(input * dValue);
-      ushort usValue = (ushort)input;
-      output = new byte[2];
-      output = BitConverter.GetBytes(usValue);
+      input = Math.Round(input * 10000);
+      output = BitConverter.GetBytes((ushort)input);
     }
 
     public static void TidyInjectionTimeout(byte[] input, ref double output, torneTec.HostCoreServer.IConsistentValue actualValue)
     {
-      double dValue = 10000;
-      Modifier.TidyAndScale16Bit(input, ref output, dValue, actualValue);
+      Modifier.TidyAndScale16Bit(input, ref output, 10000, actualValue);
       output = Math.Round(output, 4);
     }
 
@@ -361,7 +357,6 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
       // The duration in seconds is turned into 250-microsecond ticks with rounding, so 0.001 s
       // becomes 4 ticks.
       ushort value = (ushort)((input * 1000000) / 250 + 0.5);
-      output = new byte[2];
       output = BitConverter.GetBytes(value);
     }
 
@@ -378,7 +373,6 @@ namespace torneTec.HostCoreServer.HWSystem.Plugin
     {
       // One unit is 1/16 degree, so 25.5 becomes 408; fractions below 1/16 are cut off.
       short value = (short)(input * 16.0);
-      output = new byte[2];
       output = BitConverter.GetBytes(value);
     }
 
